@@ -199,7 +199,7 @@ namespace libAdaptiveUIWPF.Controllers
                 IntPtr hookStruct = e.lParam;
 
                 // Any key down message dismisses every open popup, whatever the key.
-                if (message != (int)KeyBoardKey.WM_KEYDOWN)
+                if (message != (int)KeyBoardMessages.WM_KEYDOWN)
                 {
                     return;
                 }

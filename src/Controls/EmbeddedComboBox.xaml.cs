@@ -28,6 +28,12 @@ namespace libAdaptiveUIWPF.Controls
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
+            Popup popup = GetTemplateChild("PART_Popup") as Popup;
+            if (popup != null)
+            {
+                popup.Placement = PlacementMode.Custom;
+                popup.CustomPopupPlacementCallback = placePopup;
+            }
         }
 
         /// <summary>

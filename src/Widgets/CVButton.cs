@@ -1161,6 +1161,11 @@ namespace libAdaptiveUIWPF.Widgets
             // RootElement was checked above, so this reads IsFlowR2L from a real root.
             SetRightToLeft(RootElement?.IsFlowR2L == true);
 
+            // The badges shown by "penBadge" and "fingerBadge" use the toolbar's images.
+            CVToolBar toolBar = RootElement as CVToolBar;
+            _penBadgeAdorner = new SelectedItemAdorner(this, toolBar?.GetAdornerImage("PEN"), SelectedItemAdorner.BadgePosition.BottomLeft);
+            _fingerBadgeAdorner = new SelectedItemAdorner(this, toolBar?.GetAdornerImage("FINGER"), SelectedItemAdorner.BadgePosition.BottomRight);
+
             if (RootElement.DragDropHelper != null)
             {
                 DragOver += RootElement.DragDropHelper.DragOverHandler;

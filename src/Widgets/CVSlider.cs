@@ -85,6 +85,10 @@ namespace libAdaptiveUIWPF.Widgets
                 _suppressNextValueChange = false;
                 return;
             }
+            // While the thumb is dragged, changes closer together than _minMoveTime are skipped;
+            // the final value goes out when the drag completes.
+            if (_dragInProgress && ShouldSupressNextValueChange())
+                return;
             updateValue(e.NewValue);
         }
 

@@ -17,7 +17,7 @@ using libAdaptiveUIWPF.Widgets;
 using libAdaptiveUIWPF.Controllers;
 
 //* Representing a toolbar element in contextual view
-public partial class CVToolBar : Grid, ICVRootElement, INotifyPropertyChanged, IPopupContentProvider
+public partial class CVToolBar : Grid, ICVRootElement, INotifyPropertyChanged, IPopupContentProvider, IDragDropContext
 {
     #region Constructors
 
@@ -320,7 +320,7 @@ public partial class CVToolBar : Grid, ICVRootElement, INotifyPropertyChanged, I
 
             if (!bImmediateDescendent)
             {
-                ICVElement foundElement = ContextualViewHelper.FindElementByName(((CVPanel)RightAlignedPanel).Children, RightAlignedPanel, elementName, bImmediateDescendent);
+                ICVElement foundElement = ContextualViewHelper.FindElementByName(((CVPanel)RightAlignedPanel).ContentHolder.Elements, RightAlignedPanel, elementName, bImmediateDescendent);
                 if (foundElement != null)
                     return foundElement;
             }

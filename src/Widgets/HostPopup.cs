@@ -600,7 +600,7 @@ namespace libAdaptiveUIWPF.Widgets
             }
             // The nearest root ancestor of the host button. Null is returned when that root is
             // some other root type, such as a CVPopup for a nested popup.
-            ICVRootElement rootElement = DependencyObjectHelper.FindParentOfType<ICVRootElement>(HostButton);
+            ICVRootElement rootElement = DependencyObjectHelper.FindParentOfType<ICVRootElement>(HostButton) as ICVRootElement;
 
             //return null, if the root element is not a toolbar
             return rootElement as CVToolBar;

@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media;
 
 namespace libAdaptiveUIWPF.Controllers.COMWrapper
 {
@@ -58,5 +60,87 @@ namespace libAdaptiveUIWPF.Controllers.COMWrapper
 		void PerformUpdate(Interfaces.IAtomicUpdateData data);
 
 		void Refresh();
+	}
+
+	/// <summary>
+	/// The view instance that the host drives: it shows the controller's root element in a child
+	/// window of the host's window, and hands the host's updates to the controller. The host's
+	/// container subscribes to Controller.OnAction and Controller.CommandAction.
+	/// </summary>
+	public class WPFView : IWPFViewInstance
+	{
+		private const int WS_CHILD = 0x40000000;
+		private const int WS_VISIBLE = 0x10000000;
+		private const int WS_CLIPCHILDREN = 0x02000000;
+		private const uint SWP_NOZORDER = 0x0004;
+		private const uint SWP_NOACTIVATE = 0x0010;
+
+		[DllImport("user32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+
+		private HwndSource _hwndSource;
+		private CVController _controller;
+
+		/// <summary>
+		/// Made on the thread that shows the view, an STA thread: the updates are applied on its
+		/// dispatcher.
+		/// </summary>
+		public WPFView(IWPFViewHost host)
+		{
+			ExceptionHandlers.RegisterExceptionHandlers();
+
+			IntPtr hwndHost = IntPtr.Zero;
+			host.GetHostHwnd(ref hwndHost);
+			HwndSourceParameters parameters = new HwndSourceParameters("libAdaptiveUIWPF");
+			parameters.ParentWindow = hwndHost;
+			parameters.WindowStyle = WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN;
+			_hwndSource = new HwndSource(parameters);
+
+			_controller = new CVController(_hwndSource.Dispatcher);
+			_controller.RootElementChanged += Controller_RootElementChanged;
+
+			host.SetWPFViewInstance(this);
+		}
+
+		public CVController Controller
+		{
+			get { return _controller; }
+		}
+
+		private void Controller_RootElementChanged(object sender, EventArgs e)
+		{
+			_hwndSource.RootVisual = (Visual)_controller.RootElement;
+		}
+
+		public void Resize(int x, int y)
+		{
+			SetWindowPos(_hwndSource.Handle, IntPtr.Zero, 0, 0, x, y, SWP_NOZORDER | SWP_NOACTIVATE);
+			FrameworkElement root = _hwndSource.RootVisual as FrameworkElement;
+			if (root != null)
+			{
+				root.Width = x;
+				root.Height = y;
+			}
+		}
+
+		public void Terminate()
+		{
+			_controller.RootElementChanged -= Controller_RootElementChanged;
+			_hwndSource.Dispose();
+		}
+
+		public void PerformUpdate(Interfaces.IAtomicUpdateData data)
+		{
+			_controller.QueueUpdate(data);
+		}
+
+		/// <summary>
+		/// Applies the pending updates now, on the view's thread.
+		/// </summary>
+		public void Refresh()
+		{
+			_hwndSource.Dispatcher.Invoke(new Action(_controller.ApplyPendingUpdates));
+		}
 	}
 }
