@@ -661,8 +661,8 @@ namespace libAdaptiveUIWPF.Widgets
 
             if (_postAnimationVisibility)
             {
-                // Show...
-                if (Visibility == Visibility.Collapsed)
+                // Show... (a hidden panel is Hidden or Collapsed)
+                if (Visibility != Visibility.Visible)
                 {
                     // The panel must be Visible before the scale starts, or nothing is rendered
                     // while it grows.
