@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows.Threading;
-using libAdaptiveUIWPF.Helpers;
 using libAdaptiveUIWPF.Interfaces;
 using libAdaptiveUIWPF.Marshalling;
 using libAdaptiveUIWPF.Widgets;
@@ -28,11 +27,6 @@ namespace libAdaptiveUIWPF.Controllers
             _dispatcher = dispatcher;
         }
 
-        #region ICVController
-
-        public event ActionNotifyDelegate OnAction;
-        public event CommandActionNotifyDelegate CommandAction;
-
         /// <summary>
         /// Raised when an insert with no parent makes a new root element.
         /// </summary>
@@ -45,6 +39,11 @@ namespace libAdaptiveUIWPF.Controllers
         {
             get { return _rootElement; }
         }
+
+        #region ICVController
+
+        public event ActionNotifyDelegate OnAction;
+        public event CommandActionNotifyDelegate CommandAction;
 
         /// <summary>
         /// The host object is read (and disposed) at once; the update is applied on the

@@ -1,22 +1,15 @@
 namespace libAdaptiveUIWPF.Marshalling
 {
 	/// <summary>
-	/// One named attribute of an element, with its value as text; the type names how the value is
-	/// to be read ("bool", "int", "double" or "UnicodeString").
+	/// One named attribute of an element. Its type ("bool", "int", "double" or "UnicodeString")
+	/// names the kind of value, which is kept as text.
 	/// </summary>
 	public class XAttributeData
 	{
 		public XAttributeData(string type, string name, string value)
 		{
-			Type = type;
 			Name = name;
 			Value = value;
-		}
-
-		public string Type
-		{
-			get;
-			private set;
 		}
 
 		public string Name
