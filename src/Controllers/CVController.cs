@@ -103,8 +103,7 @@ namespace libAdaptiveUIWPF.Controllers
         {
             element.ElementClicked += OnElementClick;
             element.ElementSelected += OnElementSelect;
-            if (_rootElement != null)
-                _rootElement.CustomizeMode += element.OnCustomizeMode;
+            _rootElement.CustomizeMode += element.OnCustomizeMode;
             if (element is IPopupContentProvider)
                 (element as IPopupContentProvider).Controller = this;
             if (element == _rootElement)
@@ -115,8 +114,7 @@ namespace libAdaptiveUIWPF.Controllers
         {
             element.ElementClicked -= OnElementClick;
             element.ElementSelected -= OnElementSelect;
-            if (_rootElement != null)
-                _rootElement.CustomizeMode -= element.OnCustomizeMode;
+            _rootElement.CustomizeMode -= element.OnCustomizeMode;
             if (element is IPopupContentProvider)
                 (element as IPopupContentProvider).Controller = null;
             if (element == _rootElement)
