@@ -100,7 +100,7 @@ namespace libAdaptiveUIWPF.Controllers
              */
             if (!AnimationIsRunning)
             {
-                if (count > 0)
+                if (count == 0)
                 {
                     if (OnAnimationFinished != null)
                     {

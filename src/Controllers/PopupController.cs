@@ -293,7 +293,7 @@ namespace libAdaptiveUIWPF.Controllers
             }
             foreach (DismissalOrder o in _pendingDismissal)
             {
-                if (o.Action == action || o.Popup == popup)
+                if (o.Action == action && o.Popup == popup)
                 {
                     return;
                 }

@@ -52,9 +52,10 @@ namespace libAdaptiveUIWPF.Controls
             bool changedRight = false;
             double xBorder = 5.0;
             double yBorder = 5.0;
-            // Measured against the primary screen only, with a 5 px border kept on each edge.
-            double rightMargin = SystemParameters.PrimaryScreenWidth - xBorder;
-            double bottomMargin = SystemParameters.PrimaryScreenHeight - yBorder;
+            // Measured against the primary screen only, in device pixels like screenPoint, with a
+            // 5 px border kept on each edge.
+            double rightMargin = DPIConverter.ValueAtNativeDPI(this, SystemParameters.PrimaryScreenWidth, true) - xBorder;
+            double bottomMargin = DPIConverter.ValueAtNativeDPI(this, SystemParameters.PrimaryScreenHeight, false) - yBorder;
             if (_popupScreenRect.Left > rightMargin)
             {
                 changedRight = true;

@@ -33,14 +33,17 @@ namespace libAdaptiveUIWPF.Controls
             base.OnVisualChildrenChanged(visualAdded, visualRemoved);
             
             // Any child other than a ContentItemButton is taken out again before the exception, so
-            // the panel never keeps it.
-            if (!(visualAdded is ContentItemButton))
+            // the panel never keeps it. A removal alone passes a null visualAdded.
+            if (visualAdded != null && !(visualAdded is ContentItemButton))
             {
                 this.Children.Remove(visualAdded as UIElement);
                 throw new Exception("Can only add items of type ContentItemButton");
             }
 
-            (visualAdded as ContentItemButton).Click += ContentItemClicked;
+            if (visualAdded is ContentItemButton)
+            {
+                (visualAdded as ContentItemButton).Click += ContentItemClicked;
+            }
 
             if (visualRemoved is ContentItemButton)
             {

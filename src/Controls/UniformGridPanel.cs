@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -487,7 +488,7 @@ namespace libAdaptiveUIWPF.Controls
                 Children.Remove(item as UIElement);
             }
             //register
-            if (GlobalOverflowItems.Count + OverflowItems.Count + Children.Count != CountItems())
+            if (GlobalOverflowItems.Count + OverflowItems.Count + Children.Count != Elements.Count((UIElement e) => e != null && (e as ICVElement).ShowElement))
             {
                 GlobalOverflowController.Instance.RegisterAsOverflowing(this);
             }

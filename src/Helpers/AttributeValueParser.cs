@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using libAdaptiveUIWPF.Marshalling;
 
 
@@ -15,9 +16,8 @@ namespace libAdaptiveUIWPF.Helpers
 			{
 				try
 				{
-					// Parsing uses the current culture, so the decimal separator follows the
-					// thread's culture.
-					return double.Parse(data.GetElementValue(elementName));
+					// The markup always writes a decimal point, whatever the thread's culture.
+					return double.Parse(data.GetElementValue(elementName), CultureInfo.InvariantCulture);
 				}
 				catch (Exception) { }
 			}

@@ -20,6 +20,9 @@ namespace libAdaptiveUIWPF.Helpers
 		[DllImport("user32.dll", CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
 		protected static extern Int32 CallNextHookEx(IntPtr hHook, Int32 code, IntPtr wParam, IntPtr lParam);
 
+		[DllImport("kernel32.dll")]
+		protected static extern Int32 GetCurrentThreadId();
+
 		/// <summary>
 		/// Kept in a field so the delegate passed to native code is not garbage collected while the
 		/// hook is installed.
@@ -80,12 +83,12 @@ namespace libAdaptiveUIWPF.Helpers
 				// a zero handle.
 				_installed = true;
 
-				// Global hooks need a module handle and thread 0; thread hooks pass the managed
+				// Global hooks need a module handle and thread 0; thread hooks pass the native
 				// thread id.
 				if (_isGlobal)
 					_hHook = SetWindowsHookEx(_hookType, _filterFunc, Process.GetCurrentProcess().MainModule.BaseAddress, 0);
 				else
-					_hHook = SetWindowsHookEx(_hookType, _filterFunc, IntPtr.Zero, Thread.CurrentThread.ManagedThreadId);
+					_hHook = SetWindowsHookEx(_hookType, _filterFunc, IntPtr.Zero, GetCurrentThreadId());
 			}
 		}
 

@@ -8,9 +8,8 @@ namespace libAdaptiveUIWPF.Helpers
 		HookEventHandler _eventHandler;
 		public HostPopupKeyBoardHook(bool isGlobal, HookEventHandler eventHandler) : base(HookType.WH_KEYBOARD_LL, isGlobal)
 		{
-			// The handler added here is not kept in _eventHandler, so SetEventHandler cannot
-			// remove it later.
-			HookInvoked += eventHandler; ;
+			_eventHandler = eventHandler;
+			HookInvoked += _eventHandler;
 		}
 
 		public HostPopupKeyBoardHook(DotNetWindowsHookBase.HookProc func, bool isGlobal, HookEventHandler eventHandler) : base(HookType.WH_KEYBOARD_LL, func, isGlobal)
@@ -48,7 +47,8 @@ namespace libAdaptiveUIWPF.Helpers
 		HookEventHandler _eventHandler;
 		public HostPopupMouseHook(bool isGlobal, HookEventHandler eventHandler) : base(HookType.WH_MOUSE_LL, isGlobal)
 		{
-			HookInvoked += eventHandler; ;
+			_eventHandler = eventHandler;
+			HookInvoked += _eventHandler;
 		}
 
 		public HostPopupMouseHook(DotNetWindowsHookBase.HookProc func, bool isGlobal, HookEventHandler eventHandler) : base(HookType.WH_MOUSE_LL, func, isGlobal)

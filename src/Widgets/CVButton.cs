@@ -88,16 +88,15 @@ namespace libAdaptiveUIWPF.Widgets
             _elementData = data;
             InitializeCommonAttributes();
 
-            // At this point _tooltipText still holds string.Empty, because it is parsed from the
-            // data only further down, and WidgetStyle is not yet set. A button with no hiRes_icon
-            // is therefore disabled and marked as a filler here.
+            // WidgetStyle is not yet set here. A button with neither hiRes_icon nor tooltip is
+            // disabled and marked as a filler.
+            _tooltipText = AttributeValueParser.ParseString(data, "tooltip", _tooltipText);
             if (ImagePath.Length == 0 && ToolTipText.Length == 0)
             {
                 IsEnabled = false;
                 IsFiller = true;
             }
 
-            _tooltipText = AttributeValueParser.ParseString(data, "tooltip", _tooltipText);
             _labelText = AttributeValueParser.ParseString(data, "title", string.Empty);
             NotifyPropertyChanged("ElementName");
             NotifyPropertyChanged("ToolTip");

@@ -498,6 +498,8 @@ namespace libAdaptiveUIWPF.Widgets
 
         public void CreateRecentColorSwatches()
         {
+            foreach (ColorBox old in gridRecentColors.Children)
+                ColorChanged -= old.OnColorChanged;
             gridRecentColors.Children.Clear();
             gridRecentColors.ColumnDefinitions.Clear();
             gridRecentColors.RowDefinitions.Clear();

@@ -510,7 +510,7 @@ namespace libAdaptiveUIWPF.Widgets
         public bool EnableElement
         {
             get { return IsEnabled; }
-            set { IsEnabled = true; }
+            set { IsEnabled = value; }
         }
 
         public bool? SelectElement

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -177,7 +178,7 @@ namespace libAdaptiveUIWPF.Widgets
             }
 
             // The indexer overwrites the copied "value" attribute, or adds it if there was none.
-            args["value"] = new XAttributeData("double", "value", Convert.ToString(newValue)); // replace it with new value
+            args["value"] = new XAttributeData("double", "value", Convert.ToString(newValue, CultureInfo.InvariantCulture)); // replace it with new value
 
             return args;
         }
@@ -233,7 +234,7 @@ namespace libAdaptiveUIWPF.Widgets
                 {
                     // If parsing fails, the previous value is kept and is still applied below if
                     // it differs from Value.
-                    _currentTickValue = double.Parse(attribute.Value);
+                    _currentTickValue = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
                     NotifyPropertyChanged("ToolTipText");
                 }
                 catch (Exception)
@@ -247,6 +248,9 @@ namespace libAdaptiveUIWPF.Widgets
                 {
                     _suppressNextValueChange = true;
                     Value = _currentTickValue;
+                    // ValueChanged is raised inside the assignment; a value coerced back to the
+                    // current Value raises none, so the flag is cleared here.
+                    _suppressNextValueChange = false;
                 }
             }
         }

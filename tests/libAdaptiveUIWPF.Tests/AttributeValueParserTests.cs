@@ -1,3 +1,4 @@
+using System.Globalization;
 using libAdaptiveUIWPF.Helpers;
 using libAdaptiveUIWPF.Marshalling;
 using Xunit;
@@ -25,6 +26,24 @@ namespace libAdaptiveUIWPF.Tests
             Assert.Equal(250.0, AttributeValueParser.ParseDouble(data, "value_max", 100));
             Assert.Equal(7.0, AttributeValueParser.ParseDouble(data, "value", 7));
             Assert.Equal(0.0, AttributeValueParser.ParseDouble(data, "value_min", 0));
+        }
+
+        [Fact]
+        public void ParseDoubleReadsTheMarkupDecimalPointInAnyCulture()
+        {
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            culture.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture;
+            try
+            {
+                Assert.Equal(1.5, AttributeValueParser.ParseDouble(Data("value", "1.5"), "value", 0));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previous;
+            }
         }
 
         [Fact]
