@@ -165,6 +165,22 @@ public partial class CVToolBar : Grid, ICVRootElement, INotifyPropertyChanged, I
             return removed;   
         }
 
+        // Groups and the right-aligned panel are not kept in ContentHolder.
+        if (_widgetsGroup.ContainsKey(elementName))
+        {
+            CVWidgetsGroup removedGroup = _widgetsGroup[elementName];
+            _widgetsGroup.Remove(elementName);
+            removedGroup.ParentElement = null;
+            return removedGroup;
+        }
+
+        if (RightAlignedPanel != null && RightAlignedPanel.ElementName == elementName)
+        {
+            ICVElement removedPanel = ContextualViewHelper.RemoveChildElement(gridLayout.Children, this, elementName);
+            RightAlignedPanel = null;
+            return removedPanel;
+        }
+
         return ContextualViewHelper.RemoveChildElement(ContentHolder.Elements, this, elementName);
     }
 
