@@ -259,14 +259,12 @@ namespace libAdaptiveUIWPF.Controls
             
             for (int i = 0; i < rows; i++)
             {
-                RowDefinition rowint = new RowDefinition();
-                RowDefinitions.Add(rowint);
+                RowDefinitions.Add(new RowDefinition());
             }
 
             for (int i = 0; i < columns; i++)
             {
-                ColumnDefinition columnint = new ColumnDefinition();
-                ColumnDefinitions.Add(columnint);
+                ColumnDefinitions.Add(new ColumnDefinition());
             }
         }
 
@@ -444,8 +442,7 @@ namespace libAdaptiveUIWPF.Controls
                 {
                     GeneralTransform transform = item.TransformToAncestor(this);
                     Point p1 = transform.Transform(new Point(0, 0));
-                    Point p2;
-                    p2 = transform.Transform(new Point(item.DesiredSize.Width, item.DesiredSize.Height));
+                    Point p2 = transform.Transform(new Point(item.DesiredSize.Width, item.DesiredSize.Height));
                     // The child's right edge reaches the limit; a child that starts at or past the
                     // limit overflows as a whole.
                     if (!(_availableWidth > p2.X))

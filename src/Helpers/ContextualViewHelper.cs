@@ -235,7 +235,7 @@ namespace libAdaptiveUIWPF.Helpers
 					break;
 			}
 
-			if (InsertElement<T>(items, element, (int)index))
+			if (InsertElement<T>(items, element, index))
 			{
 				// ParentElement is set only after a successful insert.
 				element.ParentElement = parent;
@@ -260,7 +260,7 @@ namespace libAdaptiveUIWPF.Helpers
 			// Index is taken before removal so the new element lands in the old slot.
 			int index = items.IndexOf(sibling);
 			var removedChild = RemoveChildElement<T>(items, parent, sibling.ElementName);
-			if (InsertElement<T>(items, element, (int)index))
+			if (InsertElement<T>(items, element, index))
 				element.ParentElement = parent;
 
 			return removedChild;
@@ -389,8 +389,7 @@ namespace libAdaptiveUIWPF.Helpers
 			else if (element is CVWidgetsGroup)
 			{
 				var panelName = element.ElementData.GetElementValue("target_panel");
-				var panel = element.RootElement.FindElementByName(panelName, false);
-				return panel;
+				return element.RootElement.FindElementByName(panelName, false);
 			}
 
 			return IsContainedInEditablePanel(element.ParentElement);

@@ -831,11 +831,9 @@ namespace libAdaptiveUIWPF.Widgets
             ContextualViewHelper.AddChildElement(_contentChildren, this, element, sibling, location);
 
             // _popupElement always wraps the most recently added child only.
-            ICVElement add = element as ICVElement;
-
-            if (add != null)
+            if (element != null)
             {
-                add.SetRightToLeft(this.FlowDirection.Equals(FlowDirection.RightToLeft));
+                element.SetRightToLeft(this.FlowDirection.Equals(FlowDirection.RightToLeft));
                 _popupElement = new HostPopup();
                 _popupElement.AllowsTransparency = true;
                 _popupElement.PlacementTarget = this;
@@ -844,7 +842,7 @@ namespace libAdaptiveUIWPF.Widgets
                 _popupElement.ParentElement = this;
                 _popupElement.HostButton = this;
                 _popupElement.Opened += PopupOpened;
-                add.ParentElement = _popupElement;
+                element.ParentElement = _popupElement;
                 NotifyPropertyChanged("ShowPopupArrow");
             }
             else

@@ -572,7 +572,7 @@ public partial class CVToolBar : Grid, ICVRootElement, INotifyPropertyChanged, I
     {
         get
         {
-            return DragDropHelper.DropContext == (IDragDropContext)this;
+            return DragDropHelper.DropContext == this;
         }
         set
         {
