@@ -13,7 +13,7 @@ namespace libAdaptiveUIWPF.Controllers
         static AnimationController _singleton = new AnimationController();
         bool _animating;
         bool _blockFinishEvent;
-        HashSet<ICVAnimatable> _slickElements = new HashSet<ICVAnimatable>();
+        HashSet<ICVAnimatable> _elementsToAnimate = new HashSet<ICVAnimatable>();
 
         private AnimationController()
         {
@@ -55,9 +55,9 @@ namespace libAdaptiveUIWPF.Controllers
 
         #region public helper methods
 
-        public void RegisterForAnimation(ICVAnimatable widgit)
+        public void RegisterForAnimation(ICVAnimatable widget)
         {
-            _slickElements.Add(widgit);
+            _elementsToAnimate.Add(widget);
         }      
 
         /// <summary>
@@ -70,15 +70,15 @@ namespace libAdaptiveUIWPF.Controllers
             _blockFinishEvent = true;
 
             int count = 0;
-            foreach (ICVAnimatable c in _slickElements)
+            foreach (ICVAnimatable c in _elementsToAnimate)
             {
                 count++;
                 //finish the animation by doing it on the last one
-                if (count == _slickElements.Count )
+                if (count == _elementsToAnimate.Count )
                 {
                     // The set is cleared before the final Animate, and the loop breaks right
                     // after, so the cleared set is never enumerated again.
-                    _slickElements.Clear();
+                    _elementsToAnimate.Clear();
                     _blockFinishEvent = false;
                     c.Animate();
                     break;
@@ -112,7 +112,7 @@ namespace libAdaptiveUIWPF.Controllers
 
         public void StopAllAnimations()
         {
-            foreach (ICVAnimatable c in _slickElements)
+            foreach (ICVAnimatable c in _elementsToAnimate)
             {
                 c.StopAnimation();
             }

@@ -437,8 +437,8 @@ namespace libAdaptiveUIWPF.Controls
             }
             foreach (UIElement item in Children)
             {
-                ICVElement ite = item as ICVElement;
-                if (ite != null && ite.ShowElement)
+                ICVElement element = item as ICVElement;
+                if (element != null && element.ShowElement)
                 {
                     GeneralTransform transform = item.TransformToAncestor(this);
                     Point p1 = transform.Transform(new Point(0, 0));
@@ -449,15 +449,15 @@ namespace libAdaptiveUIWPF.Controls
                     {
                         if (_availableWidth <= p1.X)
                         {
-                            GlobalOverflowItems.Add(ite);
+                            GlobalOverflowItems.Add(element);
                         }
                         else
                         {
                             // A straddling panel is split only if its own grid holds single-cell
                             // items and it was given a finite width by DealAvailableWidth.
-                            if (ite is CVPanel && (ite as CVPanel).ContentHolder.Splitable)
+                            if (element is CVPanel && (element as CVPanel).ContentHolder.Splitable)
                             {
-                                CVPanel cv = ite as CVPanel;
+                                CVPanel cv = element as CVPanel;
                                 if (cv.AvailableWidth != double.PositiveInfinity)
                                 {
                                     cv.ContentHolder.PopulateGlobalOverflow();
@@ -467,13 +467,13 @@ namespace libAdaptiveUIWPF.Controls
                                     if (cv.ContentHolder.Children.Count <= 0)
                                     {
                                         cv.ContentHolder.Layout();
-                                        GlobalOverflowItems.Add(ite);
+                                        GlobalOverflowItems.Add(element);
                                     }
                                 }
                             }
                             else
                             {
-                                GlobalOverflowItems.Add(ite);
+                                GlobalOverflowItems.Add(element);
                             }
                         }
                     }
@@ -497,11 +497,11 @@ namespace libAdaptiveUIWPF.Controls
             //add the global items to our hard overflow so we can use the CVPanel and get the width
             if (OverflowItems.Count > 0)
             {
-                int cureentIndex = 0;
+                int currentIndex = 0;
                 foreach (ICVElement item in GlobalOverflowItems)
                 {
-                    OverflowItems.Insert(cureentIndex, item);
-                    cureentIndex++;
+                    OverflowItems.Insert(currentIndex, item);
+                    currentIndex++;
                 }
                 GlobalOverflowItems.Clear();
             }

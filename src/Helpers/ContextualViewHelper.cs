@@ -377,7 +377,7 @@ namespace libAdaptiveUIWPF.Helpers
 		/// Returns the nearest editable panel, or for a widgets group the panel named by its
 		/// target_panel attribute, looked up from the root.
 		/// </summary>
-		public static ICVElement IsContainedInEditablePanel(ICVElement element)
+		public static ICVElement FindEditablePanel(ICVElement element)
 		{
 			if (element == null)
 				return null;
@@ -392,7 +392,7 @@ namespace libAdaptiveUIWPF.Helpers
 				return element.RootElement.FindElementByName(panelName, false);
 			}
 
-			return IsContainedInEditablePanel(element.ParentElement);
+			return FindEditablePanel(element.ParentElement);
 		}
 
 		/// <summary>

@@ -130,8 +130,8 @@ namespace libAdaptiveUIWPF.Helpers
 			if (DropContext == null || dragged == null || target == null)
 				return null;
 
-			ICVElement panel = ContextualViewHelper.IsContainedInEditablePanel(dragged);
-			if (panel == null || panel != ContextualViewHelper.IsContainedInEditablePanel(target))
+			ICVElement panel = ContextualViewHelper.FindEditablePanel(dragged);
+			if (panel == null || panel != ContextualViewHelper.FindEditablePanel(target))
 				return null;
 
 			return panel;
