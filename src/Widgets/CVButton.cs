@@ -332,11 +332,11 @@ namespace libAdaptiveUIWPF.Widgets
             {
                 if (IsDoubleHigh())
                 {
-                    Width = 48;
+                    Width = Constants.ToolBarLargeButtonWidth;
                 }
                 else
                 {
-                    Width = 34;
+                    Width = Constants.ToolBarButtonWidth;
                 }
             }
 
@@ -451,16 +451,16 @@ namespace libAdaptiveUIWPF.Widgets
 
                 if (IsLabeled)
                 {
-                    return 34;
+                    return Constants.ToolBarButtonWidth;
                 }
 
                 if (IsDoubleHigh())
                 {
-                    return 48;
+                    return Constants.ToolBarLargeButtonWidth;
                 }
                 else
                 {
-                    return 34;
+                    return Constants.ToolBarButtonWidth;
                 }
             }
         }
@@ -472,12 +472,12 @@ namespace libAdaptiveUIWPF.Widgets
 
         public double MaxImageSize
         {
-            get { return 24.0; }
+            get { return Constants.ToolBarButtonMaxImageSize; }
         }
 
         public double MaxButtonWidth
         {
-            get { return 48.0; }
+            get { return Constants.ToolBarLargeButtonWidth; }
         }
 
         public double LabelWidth

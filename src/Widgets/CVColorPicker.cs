@@ -505,7 +505,7 @@ namespace libAdaptiveUIWPF.Widgets
             gridRecentColors.RowDefinitions.Clear();
 
             RowDefinition rd = new RowDefinition();
-            rd.Height = new GridLength(24);
+            rd.Height = new GridLength(_swatchSize);
             gridRecentColors.RowDefinitions.Add(rd);
             // create grid columns
             for (int i = 0; i < _columns; i++)

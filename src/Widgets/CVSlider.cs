@@ -60,7 +60,7 @@ namespace libAdaptiveUIWPF.Widgets
             InitializeCommonAttributes();
 
             // Each size unit is 34 wide, so the default size of 3 gives 102.
-            Width = 34 * AttributeValueParser.ParseInt(data, "size", 3);
+            Width = Constants.ToolBarButtonWidth * AttributeValueParser.ParseInt(data, "size", 3);
             Minimum = AttributeValueParser.ParseDouble(data, "value_min", 0);
             Maximum = AttributeValueParser.ParseDouble(data, "value_max", 100);
             NotifyPropertyChanged("MinimumValue");
